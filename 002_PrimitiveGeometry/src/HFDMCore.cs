@@ -221,6 +221,21 @@ namespace PrimitiveGeometry
         private static readonly PropertyFactory _factory = PropertyFactory.Instance;
 
         /// <summary>
+        /// Registers the pset templates shipped in this assembly before the factory is first used
+        /// </summary>
+        static HFDMCore()
+        {
+            var assembly = typeof(HFDMCore).Assembly;
+            foreach (string name in assembly.GetManifestResourceNames())
+            {
+                using (var reader = new System.IO.StreamReader(assembly.GetManifestResourceStream(name)))
+                {
+                    _factory.RegisterTemplate(reader.ReadToEnd());
+                }
+            }
+        }
+
+        /// <summary>
         /// Maps primitive type names to pset definition names
         /// </summary>
         private static Dictionary<string, string> PsetTemplateFromPrimitiveType = new Dictionary<string, string>()
