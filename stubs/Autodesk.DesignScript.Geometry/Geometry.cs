@@ -75,15 +75,6 @@ namespace Autodesk.DesignScript.Geometry
         {
             return new Plane { Origin = origin, XAxis = xAxis, YAxis = yAxis };
         }
-
-        /// <summary>
-        /// The point at the given angle in degrees on the ellipse of these radii along the plane's axes
-        /// </summary>
-        internal Point PointOnEllipse(double xRadius, double yRadius, double angle)
-        {
-            double a = angle * Math.PI / 180;
-            return Origin.Add(XAxis.Normalized().Scale(xRadius * Math.Cos(a)).Add(YAxis.Normalized().Scale(yRadius * Math.Sin(a))));
-        }
     }
 
     public class CoordinateSystem : DesignScriptEntity
@@ -220,9 +211,18 @@ namespace Autodesk.DesignScript.Geometry
         {
             var arc = new EllipseArc { Plane = plane, StartAngle = startAngle, SweepAngle = sweepAngle };
             (arc.MajorAxis, arc.MinorAxis) = Ellipse.Axes(plane, xRadius, yRadius);
-            arc.StartPoint = plane.PointOnEllipse(xRadius, yRadius, startAngle);
-            arc.EndPoint = plane.PointOnEllipse(xRadius, yRadius, startAngle + sweepAngle);
+            arc.StartPoint = PointAt(plane, xRadius, yRadius, startAngle);
+            arc.EndPoint = PointAt(plane, xRadius, yRadius, startAngle + sweepAngle);
             return arc;
+        }
+
+        /// <summary>
+        /// The point at the given angle in degrees on the ellipse of these radii along the plane's axes
+        /// </summary>
+        private static Point PointAt(Plane plane, double xRadius, double yRadius, double angle)
+        {
+            double a = angle * Math.PI / 180;
+            return plane.Origin.Add(plane.XAxis.Normalized().Scale(xRadius * Math.Cos(a)).Add(plane.YAxis.Normalized().Scale(yRadius * Math.Sin(a))));
         }
     }
 
