@@ -76,8 +76,7 @@ namespace PrimitiveGeometry.DynamoConverter
                 var obj = JsonCore.DeserializeFromJson(json);
                 // The dynamic cast defers overload choice to run time, so the GetDyn picked
                 // matches the concrete type that JsonCore returned.
-                dynamic o = Converters.GetDyn((dynamic)obj);
-                return o;
+                return Converters.GetDyn((dynamic)obj);
             }
             catch (Exception)
             {

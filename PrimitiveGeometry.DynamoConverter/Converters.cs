@@ -253,8 +253,7 @@ namespace PrimitiveGeometry.DynamoConverter
 
         public static PGGeo.Vector FromDyn(Autodesk.DesignScript.Geometry.Vector v)
         {
-            PGGeo.Vector pv = new PGGeo.Vector(v.X, v.Y, v.Z);
-            return pv;
+            return new PGGeo.Vector(v.X, v.Y, v.Z);
         }
         #endregion
 
@@ -322,9 +321,8 @@ namespace PrimitiveGeometry.DynamoConverter
 
         public static Autodesk.DesignScript.Geometry.Plane GetDyn(Geo.Plane value)
         {
-            var result = Autodesk.DesignScript.Geometry.Plane.ByOriginXAxisYAxis(
+            return Autodesk.DesignScript.Geometry.Plane.ByOriginXAxisYAxis(
                             GetDyn(value.Origin), GetDyn(value.XAxis), GetDyn(value.YAxis));
-            return result;
         }
 
         public static Autodesk.DesignScript.Geometry.Point GetDyn(PGGeo.Point value)
@@ -417,8 +415,7 @@ namespace PrimitiveGeometry.DynamoConverter
 
         public static Autodesk.DesignScript.Geometry.Vector GetDyn(PGVector value)
         {
-            Autodesk.DesignScript.Geometry.Vector dv = Autodesk.DesignScript.Geometry.Vector.ByCoordinates(value.X, value.Y, value.Z);
-            return dv;
+            return Autodesk.DesignScript.Geometry.Vector.ByCoordinates(value.X, value.Y, value.Z);
         }
         #endregion
 
